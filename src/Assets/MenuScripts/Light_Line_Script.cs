@@ -172,6 +172,11 @@ public class LightLineScript : MonoBehaviour
         highlighter_line.SetPosition(1, new Vector3(0, 1.5f - highlighter_line_width, -1));
 
         check_paused();
+
+        // move toward the place that rayman gives; the vocals line keeps its own
+        if(audiosource.clip.name != "vocals"){
+            transform.position = new Vector3(transform.position.x, Mathf.Lerp(transform.position.y, target_y, 0.1f), transform.position.z);
+        }
     }
     void check_paused(){
         if(paused){
