@@ -13,7 +13,7 @@ public class album_tests
     const int rate = 1000;
 
     // a tone of hz for `sounding` seconds, then silence, `seconds` long in all
-    static AudioClip stem(string name, float seconds = 300, float hz = 8, float sounding = 9999)
+    static AudioClip stem(string name, float seconds = 400, float hz = 8, float sounding = 9999)
     {
         var clip = AudioClip.Create(name, (int)(seconds * rate), 1, rate, false);
         clip.SetData(Enumerable.Range(0, clip.samples).Select(i => i < sounding * rate ? 0.5f * MathF.Sin(2 * MathF.PI * hz * i / rate) : 0).ToArray(), 0);
@@ -86,6 +86,16 @@ public class album_tests
         Assert.Equal("Animator on songray_right", find<Animator>("songray_right").ToString());
         Assert.Equal(0.6f, find<SpriteRenderer>("cover2").color.a, 2);
         Assert.Equal(0, find<SpriteRenderer>("cover1").color.a, 2);
+    }
+
+    [Fact]
+    public void a_track_change_during_a_switch_lands_on_the_latest_track()
+    {
+        open();
+        input("mouse 679 210; down; up; wait 0.5; mouse 699 210; down; up; wait 8");
+        var titles = GameObject.Find("songtitle_container").GetComponentsInChildren<TMP_Text>();
+        Assert.All(titles, t => Assert.Equal("IN THE END", t.text));
+        Assert.Equal(0.6f, find<SpriteRenderer>("cover3").color.a, 2);
     }
 
     [Fact]
