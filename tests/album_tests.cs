@@ -35,6 +35,7 @@ public class album_tests
     static AudioSource[] sources() => find<rayman>("RayMan").lightlines.Select(l => l.audiosource).ToArray();
     static LightLineScript[] lines() => Object.FindObjectsOfType<LightLineScript>();
     static float time() => sources()[4].time;
+    static TMP_Text[] titles() => GameObject.Find("songtitle_container").GetComponentsInChildren<TMP_Text>();
 
     [Fact]
     public void loading_opens_the_player_scene()
@@ -64,7 +65,7 @@ public class album_tests
         Assert.Equal(13, GameObject.Find("timeline").GetComponentsInChildren<SpriteRenderer>().Count(s => s.gameObject.name == "songlight(Clone)"));
         Assert.Equal(90, GameObject.Find("raycollector").transform.childCount);
         Assert.Equal(90, GameObject.Find("raycollector(Clone)").transform.childCount);
-        var letters = GameObject.Find("songtitle_container").GetComponentsInChildren<TMP_Text>();
+        var letters = titles();
         Assert.Equal("KEEP ON GOING", string.Concat(letters.Select((t, i) => t.text[i])));
         Assert.All(letters.Select((t, i) => t.textInfo.meshInfo[0].colors32[4 * i].a), a => Assert.Equal(255, a));
         Assert.True(find<SpriteRenderer>("black").color.a <= 0);
@@ -81,8 +82,7 @@ public class album_tests
         open();
         click_timeline(149);
         input("wait 5");
-        var titles = GameObject.Find("songtitle_container").GetComponentsInChildren<TMP_Text>();
-        Assert.All(titles, t => Assert.Equal("A LIGHT LONG GONE", t.text));
+        Assert.All(titles(), t => Assert.Equal("A LIGHT LONG GONE", t.text));
         Assert.Equal("Animator on songray_right", find<Animator>("songray_right").ToString());
         Assert.Equal(0.6f, find<SpriteRenderer>("cover2").color.a, 2);
         Assert.Equal(0, find<SpriteRenderer>("cover1").color.a, 2);
@@ -93,8 +93,7 @@ public class album_tests
     {
         open();
         input("mouse 679 210; down; up; wait 0.5; mouse 699 210; down; up; wait 8");
-        var titles = GameObject.Find("songtitle_container").GetComponentsInChildren<TMP_Text>();
-        Assert.All(titles, t => Assert.Equal("IN THE END", t.text));
+        Assert.All(titles(), t => Assert.Equal("IN THE END", t.text));
         Assert.Equal(0.6f, find<SpriteRenderer>("cover3").color.a, 2);
     }
 
