@@ -194,6 +194,7 @@ public class album_tests
         input("down; up");
         Assert.Equal(FontStyles.Italic, bass.text.fontStyle);
         Assert.Equal(-80, bass.mixer.volume);
+        Assert.False(find<rayman>("RayMan").ps_lights_for_voice.isPlaying);
         input("down; up");
         Assert.Equal(FontStyles.Normal, bass.text.fontStyle);
         Assert.Equal(0, bass.mixer.volume);

@@ -206,7 +206,7 @@ public class LightLineScript : MonoBehaviour
         if(muted && audiosource.clip.name == "vocals"){
             rayman_script.ps_lights_for_voice.Clear();
             rayman_script.ps_lights_for_voice.Stop(true);
-        } else {
+        } else if(audiosource.clip.name == "vocals"){
             rayman_script.ps_lights_for_voice.Play(true);
         }
         if(muted){
