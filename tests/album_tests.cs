@@ -67,7 +67,10 @@ public class album_tests
         Assert.Equal(90, GameObject.Find("raycollector(Clone)").transform.childCount);
         var letters = titles();
         Assert.Equal("KEEP ON GOING", string.Concat(letters.Select((t, i) => t.text[i])));
-        Assert.All(letters.Select((t, i) => t.textInfo.meshInfo[0].colors32[4 * i].a), a => Assert.Equal(255, a));
+        var alphas = () => letters.Select((t, i) => t.textInfo.meshInfo[0].colors32[4 * i].a).Where((a, i) => letters[0].text[i] != ' ');
+        Assert.All(alphas(), a => Assert.InRange(a, 1, 254));
+        input("wait 5");
+        Assert.All(alphas(), a => Assert.Equal(255, a));
         Assert.True(find<SpriteRenderer>("black").color.a <= 0);
         Assert.Equal(0.3f, find<SpriteRenderer>("song_cover_fog").color.a, 3);
     }

@@ -546,7 +546,7 @@ public class rayman : MonoBehaviour
         newVertexColors[vertexindex + 3].a = new_alpha_fixed;
 
         // set color
-        Color newcolor = new Color(255, 255, 255, new_alpha);
+        Color newcolor = new Color(1, 1, 1, new_alpha / 255f);
         newVertexColors[vertexindex + 0] = newcolor * newVertexColors[vertexindex + 0];
         newVertexColors[vertexindex + 1] = newcolor * newVertexColors[vertexindex + 1];
         newVertexColors[vertexindex + 2] = newcolor * newVertexColors[vertexindex + 2];
@@ -584,7 +584,7 @@ public class rayman : MonoBehaviour
             newVertexColors[vertexindex + 3].a = oldalpha;
 
             // set color
-            Color newcolor = new Color(255, 255, 255, new_alpha);
+            Color newcolor = new Color(1, 1, 1, new_alpha / 255f);
             newVertexColors[vertexindex + 0] = newcolor * newVertexColors[vertexindex + 0];
             newVertexColors[vertexindex + 1] = newcolor * newVertexColors[vertexindex + 1];
             newVertexColors[vertexindex + 2] = newcolor * newVertexColors[vertexindex + 2];
