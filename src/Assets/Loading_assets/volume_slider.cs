@@ -87,18 +87,18 @@ public class volumeslider : MonoBehaviour {
 		float leftl = -0.5f; //left limit
 		float rightl = 0.5f; //right limit
 		
-		float lenght = rightl - leftl; //We calculate the lenght
+		float length = rightl - leftl; //We calculate the length
 		
 		//We get what is the distance from the left border to the mouse x
-		float inverselerp = (Mathf.Clamp(mousepos.x,leftl,rightl) - leftl) / (lenght);
+		float inverselerp = (Mathf.Clamp(mousepos.x,leftl,rightl) - leftl) / (length);
 		
 		//We get what is the point result using the left border as reference
-		float result = Mathf.Clamp(leftl + (lenght * inverselerp), leftl, rightl);
+		float result = Mathf.Clamp(leftl + (length * inverselerp), leftl, rightl);
 		
 		//We move our seeker to that point
 		knob.transform.position = new Vector3(result, knob.transform.position.y, knob.transform.position.z);
 		
-		//We set the volume to that ammount
+		//We set the volume to that amount
 		AudioListener.volume = inverselerp;
 	}
 

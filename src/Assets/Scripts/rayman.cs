@@ -38,7 +38,7 @@ public class rayman : MonoBehaviour
 
     private float pause_y;
     private List<AlbumTrack> tracks;
-    private List<LightLineScript> lightling_scripts;
+    private List<LightLineScript> lightline_scripts;
     private int current_track;
 
 
@@ -192,7 +192,7 @@ public class rayman : MonoBehaviour
 
     void pauseUniverse(){
 
-        foreach(LightLineScript line in lightling_scripts){
+        foreach(LightLineScript line in lightline_scripts){
             line.togglePause();
         }
 
@@ -209,7 +209,7 @@ public class rayman : MonoBehaviour
         float start_y = 0.03f;
         float gap = 0.24f;
 
-        foreach(LightLineScript line in lightling_scripts){
+        foreach(LightLineScript line in lightline_scripts){
             if(line.has_audio_counter > 0){
                 line.target_y = start_y;
                 start_y -= gap;   
@@ -349,7 +349,7 @@ public class rayman : MonoBehaviour
     }
 
     void init_light_lines(){
-        lightling_scripts = new List<LightLineScript>();
+        lightline_scripts = new List<LightLineScript>();
         int index = 0;
         foreach(LightLine line in lightlines){
             var newline = Instantiate(lightline_prefab);
@@ -361,7 +361,7 @@ public class rayman : MonoBehaviour
             LightLineScript newscript = newline.GetComponent<LightLineScript>();
             newscript.audiosource = line.audiosource;
             newscript.mixer= line.audiomixer;
-            lightling_scripts.Add(newscript);
+            lightline_scripts.Add(newscript);
             index++;
         }
     }
@@ -609,9 +609,9 @@ public class rayman : MonoBehaviour
     void update_box_lines(float[] spectrum){
 
         //main rays
-        int total_ritght_bars = raycollector.transform.childCount;
-        int main_index = Mathf.FloorToInt(total_ritght_bars/2);
-        for(int i = 0; i < total_ritght_bars/2; i++ ){
+        int total_right_bars = raycollector.transform.childCount;
+        int main_index = Mathf.FloorToInt(total_right_bars/2);
+        for(int i = 0; i < total_right_bars/2; i++ ){
             Transform mainbox = raycollector.transform.GetChild(main_index);
             float value = spectrum[i];
 
@@ -641,9 +641,9 @@ public class rayman : MonoBehaviour
             
         }
 
-        main_index = Mathf.FloorToInt(total_ritght_bars/2) - 1;
+        main_index = Mathf.FloorToInt(total_right_bars/2) - 1;
 
-         for(int i = 0; i < total_ritght_bars/2; i++ ){
+         for(int i = 0; i < total_right_bars/2; i++ ){
             Transform mainbox = raycollector.transform.GetChild(main_index);
             float value = spectrum[i];
 
