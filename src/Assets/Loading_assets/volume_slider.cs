@@ -84,16 +84,16 @@ public class volumeslider : MonoBehaviour {
 		//We get the mouse position on our scene
 		Vector3 mousepos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		
-		float leftl = -0.5f; //left limit
-		float rightl = 0.5f; //right limit
+		float left_limit = -0.5f;
+		float right_limit = 0.5f;
 		
-		float length = rightl - leftl; //We calculate the length
+		float length = right_limit - left_limit; //We calculate the length
 		
 		//We get what is the distance from the left border to the mouse x
-		float inverselerp = (Mathf.Clamp(mousepos.x,leftl,rightl) - leftl) / (length);
+		float inverselerp = (Mathf.Clamp(mousepos.x,left_limit,right_limit) - left_limit) / (length);
 		
 		//We get what is the point result using the left border as reference
-		float result = Mathf.Clamp(leftl + (length * inverselerp), leftl, rightl);
+		float result = Mathf.Clamp(left_limit + (length * inverselerp), left_limit, right_limit);
 		
 		//We move our seeker to that point
 		knob.transform.position = new Vector3(result, knob.transform.position.y, knob.transform.position.z);

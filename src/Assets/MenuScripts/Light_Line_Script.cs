@@ -79,34 +79,34 @@ public class LightLineScript : MonoBehaviour
 
     void Update()
     {
-        float[] temp = new float[256];
-        audiosource.GetSpectrumData(temp, 0, FFTWindow.Rectangular);
+        float[] spectrum = new float[256];
+        audiosource.GetSpectrumData(spectrum, 0, FFTWindow.Rectangular);
         lr.SetPosition(0, new Vector3(0f, 0f, -1));
         lr_right.SetPosition(0, new Vector3(0f, 0f, -1));
         lr_bg.SetPosition(0, new Vector3(0f, 0f, -1));
         lr_rightbg.SetPosition(0, new Vector3(0f, 0f, -1));
         for (int i = 0; i < total_line_nodes; i++)
         {
-            float temp_i = temp[i];
+            float node_x = spectrum[i];
             if(i % 2 == 0){
-                temp_i = -temp_i;
+                node_x = -node_x;
             }
             if(muted){
-                temp_i = 0;
+                node_x = 0;
             }
-            temp_i = Mathf.Clamp(temp_i, 0, 0.2f);
-            lr.SetPosition(i, new Vector3(temp_i, 0f - (i * line_difference), -1));
-            lr_bg.SetPosition(i, new Vector3(temp_i, 0f - (i * line_difference), -1));
-            temp_i = Mathf.Abs(temp_i);
+            node_x = Mathf.Clamp(node_x, 0, 0.2f);
+            lr.SetPosition(i, new Vector3(node_x, 0f - (i * line_difference), -1));
+            lr_bg.SetPosition(i, new Vector3(node_x, 0f - (i * line_difference), -1));
+            node_x = Mathf.Abs(node_x);
             if(i % 2 != 0){
-                temp_i = -temp_i;
+                node_x = -node_x;
             }
-            lr_right.SetPosition(i, new Vector3((temp_i)/right_side_division, 0f + (i*(line_difference / right_side_division)), -1));
-            lr_rightbg.SetPosition(i, new Vector3((temp_i) /right_side_division, 0f + (i*(line_difference / right_side_division)), -1));
+            lr_right.SetPosition(i, new Vector3((node_x)/right_side_division, 0f + (i*(line_difference / right_side_division)), -1));
+            lr_rightbg.SetPosition(i, new Vector3((node_x) /right_side_division, 0f + (i*(line_difference / right_side_division)), -1));
         }
 
-        float test_float;
-        mixer.GetFloat("volume", out test_float);
+        float mixer_volume;
+        mixer.GetFloat("volume", out mixer_volume);
 
         if(muted != muted_previous_frame){
             if(muted){

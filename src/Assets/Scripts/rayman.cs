@@ -400,12 +400,12 @@ public class rayman : MonoBehaviour
             yield return new WaitForSeconds(2);
         }
         
-        int albumtrackindex = current_track;
+        int previous_track = current_track;
         current_track = new_track;  
 
-        var albumtracks = GameObject.Find("song_covers");
-        albumtracks.transform.GetChild(albumtrackindex).GetComponent<songCoverDisplay>().active = false;
-        albumtracks.transform.GetChild(current_track).GetComponent<songCoverDisplay>().active = true;
+        var covers = GameObject.Find("song_covers");
+        covers.transform.GetChild(previous_track).GetComponent<songCoverDisplay>().active = false;
+        covers.transform.GetChild(current_track).GetComponent<songCoverDisplay>().active = true;
         
 
         if(current_track < tracks.Count){
@@ -561,18 +561,18 @@ public class rayman : MonoBehaviour
         text.ForceMeshUpdate();
         TMP_TextInfo textInfo = text.textInfo;
         int NumCharactersInText = text.text.Length;
-        for (int wordIndex = 0; wordIndex < NumCharactersInText; wordIndex++)
+        for (int letter_index = 0; letter_index < NumCharactersInText; letter_index++)
         {
-            if(textInfo.characterInfo.Length > wordIndex){
-                if(textInfo.characterInfo[wordIndex].isVisible == false){
+            if(textInfo.characterInfo.Length > letter_index){
+                if(textInfo.characterInfo[letter_index].isVisible == false){
                 continue;
             }
             
-            var materialindex = textInfo.characterInfo[wordIndex].materialReferenceIndex;
+            var materialindex = textInfo.characterInfo[letter_index].materialReferenceIndex;
             Color32 [] newVertexColors = textInfo.meshInfo[materialindex].colors32;
             
             
-            var vertexindex = textInfo.characterInfo[wordIndex].vertexIndex;
+            var vertexindex = textInfo.characterInfo[letter_index].vertexIndex;
 
             // get the alpha of the current pixel
             byte oldalpha = (byte)Mathf.Clamp(newVertexColors[vertexindex].a, 0, 255);;
