@@ -142,7 +142,7 @@ public class rayman : MonoBehaviour
         update_bars();
 
         // lights
-        spotlight.transform.position = new Vector3(0+Mathf.Sin(Time.time/2), 1.2f + Mathf.Sin(Time.time)/2, -0.63f);  
+        spotlight.transform.position = new Vector3(Mathf.Sin(Time.time/2), 1.2f + Mathf.Sin(Time.time)/2, -0.63f);  
         
         int new_track = get_current_track();
         if(new_track != current_track){
@@ -231,7 +231,7 @@ public class rayman : MonoBehaviour
             }
             
             
-            new_shelf.transform.position = new Vector3(1.79f + (Mathf.Round(index))/5f, -0.6f, 0);
+            new_shelf.transform.position = new Vector3(1.79f + index/5f, -0.6f, 0);
             SpriteRenderer[] spriteRenderers = new_shelf.GetComponentsInChildren<SpriteRenderer>();
             
             spriteRenderers[spriteRenderers.Length-1].sprite = song_cover_thumbs[index];
@@ -247,7 +247,7 @@ public class rayman : MonoBehaviour
 
         int new_track = 0;
         foreach(AlbumTrack track in tracks){
-            if(Mathf.Round(track.starts_at_seconds) <= Mathf.Round(seconds)){
+            if(track.starts_at_seconds <= Mathf.Round(seconds)){
                 new_track = index;
             }
             index ++;
@@ -261,7 +261,7 @@ public class rayman : MonoBehaviour
     }
 
     public void set_current_seconds_percent(float percentage){
-        float new_seconds = (Mathf.Round(total_seconds)) * percentage;
+        float new_seconds = total_seconds * percentage;
         set_current_seconds(new_seconds);
     }
     public void set_current_seconds(float current_seconds){
@@ -283,7 +283,7 @@ public class rayman : MonoBehaviour
     }
 
     void update_seeker(){
-        float seek_percent = (lightlines[4].audiosource.time/Mathf.Round(total_seconds));
+        float seek_percent = lightlines[4].audiosource.time/total_seconds;
         float x = Vector3.Distance(timeline_start_pos, timeline_end_pos)*seek_percent + timeline_start_pos.x;
         seeker.transform.position = new Vector3(x, timeline_start_pos.y, seeker.transform.position.z);
     }
@@ -306,7 +306,7 @@ public class rayman : MonoBehaviour
                 GameObject newline = Instantiate(songlight);
                 
                 float distance = timeline_end_pos.x - timeline_start_pos.x;
-                float end_percent = (Mathf.Round(track.starts_at_seconds) / Mathf.Round(total_seconds));
+                float end_percent = track.starts_at_seconds / (float)total_seconds;
                 float x = distance * end_percent + timeline_start_pos.x;
                 newline.transform.parent = timeline.transform;
                 newline.transform.localPosition = new Vector3(x, 0, newline.transform.position.z);
@@ -353,7 +353,7 @@ public class rayman : MonoBehaviour
         int index = 0;
         foreach(LightLine line in lightlines){
             var newline = Instantiate(lightline_prefab);
-            newline.transform.position = new Vector3(-3.3f, ((index))*0.24f -2.35f, -1);
+            newline.transform.position = new Vector3(-3.3f, index*0.24f -2.35f, -1);
             newline.GetComponentInChildren<TMP_Text>().SetText(line.name);
 
             Vector3 rotate = new Vector3(0,0,-90);
@@ -394,9 +394,9 @@ public class rayman : MonoBehaviour
         Animator amleft = songray_left.GetComponent<Animator>();
         if(am.enabled && amleft.enabled){
             am.StopPlayback();
-            am.GetComponent<Animator>().Play("songray_right_retract", -1, 0f);
+            am.Play("songray_right_retract", -1, 0f);
             amleft.StopPlayback();
-            amleft.GetComponent<Animator>().Play("songray_right_retract", -1, 0f);
+            amleft.Play("songray_right_retract", -1, 0f);
             yield return new WaitForSeconds(2);
         }
         
@@ -418,13 +418,13 @@ public class rayman : MonoBehaviour
 
             am.enabled = true;
             am.StopPlayback();
-            am.GetComponent<Animator>().Play("songray_right", -1, 0f);
+            am.Play("songray_right", -1, 0f);
 
            
 
             amleft.enabled = true;
             amleft.StopPlayback();
-            amleft.GetComponent<Animator>().Play("songray_right", -1, 0f);
+            amleft.Play("songray_right", -1, 0f);
         }
         yield return new WaitForSeconds(2);
         switching_titles = false;
@@ -434,7 +434,7 @@ public class rayman : MonoBehaviour
     void fade_out_old_title(){
 
         int index = 0;
-        int midpoint = Mathf.RoundToInt(songtitle_container.transform.childCount / 2);
+        int midpoint = songtitle_container.transform.childCount / 2;
         foreach(Transform child in songtitle_container.transform){
             float title_delay = 0;
             if(index < midpoint){
@@ -450,12 +450,12 @@ public class rayman : MonoBehaviour
     void display_title (string title){
 
         int index = 0;
-        int midpoint = Mathf.RoundToInt(title.ToCharArray().Length / 2);
-        foreach(char letter in title.ToCharArray()){
+        int midpoint = title.Length / 2;
+        foreach(char letter in title){
                 var newtitle = Instantiate(songtitle);
                 newtitle.GetComponentInChildren<TMP_Text>().SetText(title);
                 newtitle.transform.parent = songtitle_container.transform;
-                newtitle.transform.position = new Vector3(songtitle.transform.position.x, songtitle.transform.position.y, songtitle.transform.position.z);
+                newtitle.transform.position = songtitle.transform.position;
                 
                 set_letters_alpha(newtitle, 0);
                 float title_delay = 0;
@@ -575,7 +575,7 @@ public class rayman : MonoBehaviour
             var vertexindex = textInfo.characterInfo[letter_index].vertexIndex;
 
             // get the alpha of the current pixel
-            byte oldalpha = (byte)Mathf.Clamp(newVertexColors[vertexindex].a, 0, 255);;
+            byte oldalpha = newVertexColors[vertexindex].a;
 
             // set opacity
             newVertexColors[vertexindex + 0].a = oldalpha;
@@ -610,12 +610,12 @@ public class rayman : MonoBehaviour
 
         //main rays
         int total_right_bars = raycollector.transform.childCount;
-        int main_index = Mathf.FloorToInt(total_right_bars/2);
+        int main_index = total_right_bars/2;
         for(int i = 0; i < total_right_bars/2; i++ ){
             Transform mainbox = raycollector.transform.GetChild(main_index);
             float value = spectrum[i];
 
-            float bass = 0 + (value * 5);
+            float bass = value * 5;
             if(bass > 1.5f){
                 bass = 1.5f;
             }
@@ -641,13 +641,13 @@ public class rayman : MonoBehaviour
             
         }
 
-        main_index = Mathf.FloorToInt(total_right_bars/2) - 1;
+        main_index = total_right_bars/2 - 1;
 
          for(int i = 0; i < total_right_bars/2; i++ ){
             Transform mainbox = raycollector.transform.GetChild(main_index);
             float value = spectrum[i];
 
-            float bass = 0 + (value * 5);
+            float bass = value * 5;
             if(bass > 1.5f){
                 bass = 1.5f;
             }
@@ -668,7 +668,7 @@ public class rayman : MonoBehaviour
     }
 
     void change_pause(float adjust ){
-        float mod = (adjust/1)*0.1f;
+        float mod = adjust*0.1f;
         float base_x = -0.3f;
         float left_bar_x = -0.2f;
         float right_mid = base_x+0.5f;

@@ -64,8 +64,8 @@ public class song_title_shelf : MonoBehaviour
                     highlighter_line_width = 0;
                 }
         }
-        highlighter_line.SetPosition(0, new Vector3(0, -0, -1));
-        highlighter_line.SetPosition(1, new Vector3(0, -0 + highlighter_line_width, -1));
+        highlighter_line.SetPosition(0, new Vector3(0, 0, -1));
+        highlighter_line.SetPosition(1, new Vector3(0, highlighter_line_width, -1));
 
         // change text alpha
         tmptext.color = new Color(255,255,255,textalpha);
