@@ -8,7 +8,7 @@ using TMPro;
 public class rayman : MonoBehaviour
 {   
 
-//total seconds in thy album
+//total seconds in the album
     int total_seconds = 2271;
 
     public GameObject songtitle;
@@ -77,7 +77,7 @@ public class rayman : MonoBehaviour
         // init the lights
         init_light_lines();
 
-        // initi the song selection
+        // init the song selection
         init_song_selection();
 
         songtitle.GetComponentInChildren<TMP_Text>().SetText("");
@@ -152,7 +152,7 @@ public class rayman : MonoBehaviour
         //seeker position
         update_seeker();
 
-        // positon the lights
+        // position the lights
         update_light_line_positions();
 
         float old_pause_y = pause_y;
